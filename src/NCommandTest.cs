@@ -152,10 +152,9 @@ namespace NetQuotation
                 overrule.Dispose();
                 overrule = null;
             }
-            // Overruling is a global switch shared with every other overrule; toggling it rather
-            // than setting it assumes it started off, so anything else enabling it first would
-            // leave grey mode registered but not drawn.
-            Overrule.Overruling = !Overrule.Overruling;
+            // Overruling is a global switch shared with every other overrule; it is set rather than
+            // toggled, so that grey mode draws even when something else has enabled it first.
+            Overrule.Overruling = overrule != null;
             // A regen is needed so already displayed entities pick up or drop the grey drawing.
             Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor.Regen();
         }

@@ -24,6 +24,7 @@ public class GreyModeTests
 
     [Theory]
     [InlineData(false)]
+    [InlineData(true)]
     public void CommandTurnsGreyModeOnThenOff(bool overrulingAlreadyOn)
     {
         Overrule.Overruling = overrulingAlreadyOn;
