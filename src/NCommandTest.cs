@@ -20,7 +20,6 @@ namespace NetQuotation
         public override bool WorldDraw(Drawable drawable, WorldDraw wd)
         {
             Entity entity = (Entity)drawable;
-            var colorId = entity.Color;
             bool flag = true;
             Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             try
