@@ -78,14 +78,7 @@ namespace NetQuotation
                                     flag = false;
                                     using (Entity clone = (Entity)entity.Clone())
                                     {
-                                        if (entity is Hatch)
-                                        {
-                                            clone.ColorIndex = 252;
-                                        }
-                                        else
-                                        {
-                                            clone.ColorIndex = 252;
-                                        }
+                                        clone.ColorIndex = 252;
 
                                         if (clone is Leader)
                                         {
