@@ -20,7 +20,7 @@ namespace NetQuotation
         public override bool WorldDraw(Drawable drawable, WorldDraw wd)
         {
             Entity entity = (Entity)drawable;
-            bool flag = true;
+            bool drawOriginal = true;
             Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             try
             {
@@ -32,7 +32,7 @@ namespace NetQuotation
                     ObjectId objectId = entity.ObjectId;
                     if (string.Equals(eName, "TCH_DBHEQUIPMENT", StringComparison.OrdinalIgnoreCase))
                     {
-                        flag = false;
+                        drawOriginal = false;
                     }
                     else
                     {
@@ -56,7 +56,7 @@ namespace NetQuotation
                             wd.SubEntityTraits.Color = 252;
                             if (entity is MLeader)
                             {
-                                flag = false;
+                                drawOriginal = false;
                                 // Colour is changed on a clone so the database entity is never
                                 // modified; each leader line has its own colour and must be set
                                 // one by one, since ColorIndex alone does not recolour them.
@@ -66,7 +66,7 @@ namespace NetQuotation
                                     for (int i = mLeader.LeaderLineCount - 1; 0 <= i; i--)
                                         mLeader.SetLeaderLineColor(i, mLeader.Color);
                                     base.WorldDraw(mLeader, wd);
-                                    // Returning true with flag false means the original entity is
+                                    // Returning true with drawOriginal false means the original entity is
                                     // not drawn a second time by the base call below.
                                     return true;
                                 }
@@ -75,7 +75,7 @@ namespace NetQuotation
                             {
                                 if (entity is MText || entity is Hatch || entity is Leader || entity is Region)
                                 {
-                                    flag = false;
+                                    drawOriginal = false;
                                     using (Entity clone = (Entity)entity.Clone())
                                     {
                                         clone.ColorIndex = 252;
@@ -97,7 +97,7 @@ namespace NetQuotation
                                     // diagonal cross.
                                     if (entity is Solid)
                                     {
-                                        flag = false;
+                                        drawOriginal = false;
                                         Solid hs = (Solid)entity;
                                         Point3d pt1 = hs.GetPointAt(0);
                                         Point3d pt2 = hs.GetPointAt(1);
@@ -113,7 +113,7 @@ namespace NetQuotation
                         }
                     }
                 }
-                if (flag)
+                if (drawOriginal)
                 {
                     base.WorldDraw(drawable, wd);
                 }
