@@ -98,11 +98,11 @@ namespace NetQuotation
                                     if (entity is Solid)
                                     {
                                         drawOriginal = false;
-                                        Solid hs = (Solid)entity;
-                                        Point3d pt1 = hs.GetPointAt(0);
-                                        Point3d pt2 = hs.GetPointAt(1);
-                                        Point3d pt3 = hs.GetPointAt(3);
-                                        Point3d pt4 = hs.GetPointAt(2);
+                                        Solid solid = (Solid)entity;
+                                        Point3d pt1 = solid.GetPointAt(0);
+                                        Point3d pt2 = solid.GetPointAt(1);
+                                        Point3d pt3 = solid.GetPointAt(3);
+                                        Point3d pt4 = solid.GetPointAt(2);
                                         wd.Geometry.WorldLine(pt1, pt2);
                                         wd.Geometry.WorldLine(pt2, pt3);
                                         wd.Geometry.WorldLine(pt3, pt4);
